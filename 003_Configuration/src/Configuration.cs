@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using AbCommons.Enums;
-using AbCommons.Exceptions;
-using AbCommons.ApplicationPaths;
 using AbFlexTrans;
 using AbSettingsKeeper;
 

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Runs code as a start of the program: in a fresh AppDomain, where Config's static
+    /// constructor runs again. The registry, home and files of all starts are kept in a temporary
+    /// folder of this test run.
+    /// </summary>
+    public static class Start
+    {
+        /// <summary>test.runsettings points HOME and the registry here.</summary>
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "ssdfresh-tests");
+
+        static Start()
+        {
+            if (!Environment.GetEnvironmentVariable("HOME").StartsWith(Root))
+                throw new InvalidOperationException("Run the tests with tests/test.runsettings, so they keep their home in " + Root);
+            Directory.CreateDirectory(Root);
+        }
+
+        /// <summary>Forgets everything earlier starts left: registry, home and files.</summary>
+        public static void Clean()
+        {
+            foreach (string dir in Directory.GetDirectories(Root))
+                Directory.Delete(dir, true);
+        }
+
+        /// <summary>Runs the function in a new start of the program and gives back its result.</summary>
+        public static T Run<T>(Func<T> function)
+        {
+            AppDomain domain = AppDomain.CreateDomain("start" + Guid.NewGuid().ToString("N"), null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.SetData("function", function);
+                domain.DoCallBack(Invoke);
+                return (T)domain.GetData("result");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void Invoke()
+        {
+            Delegate function = (Delegate)AppDomain.CurrentDomain.GetData("function");
+            AppDomain.CurrentDomain.SetData("result", function.DynamicInvoke());
+        }
+    }
+}
