@@ -21,6 +21,30 @@ namespace Tests
             if (!Environment.GetEnvironmentVariable("HOME").StartsWith(Root))
                 throw new InvalidOperationException("Run the tests with tests/test.runsettings, so they keep their home in " + Root);
             Directory.CreateDirectory(Root);
+            // fsutil.exe's stand-in lies beside the tests and is found on PATH, as on Windows.
+            if (!Environment.GetEnvironmentVariable("PATH").StartsWith(AppDomain.CurrentDomain.BaseDirectory))
+                Environment.SetEnvironmentVariable("PATH", AppDomain.CurrentDomain.BaseDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        }
+
+        /// <summary>
+        /// Lays the sample machine of stubs/SampleMachine, an SSD holding C: and an HDD holding D:,
+        /// into the registry, and lets WMI answer from the given file (by default the sample's).
+        /// </summary>
+        public static void SampleMachine(string wmiData = null)
+        {
+            Clean();
+            string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleMachine");
+            Copy(Path.Combine(sample, "registry"), Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"));
+            Environment.SetEnvironmentVariable("WMI_DATA", wmiData ?? Path.Combine(sample, "wmi.xml"));
+        }
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string dir in Directory.GetDirectories(from))
+                Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
 
         /// <summary>Forgets everything earlier starts left: registry, home and files.</summary>

@@ -396,6 +396,44 @@ namespace Controller
         #region overrides
 
         /// <summary>
+        /// string for status (mustn't be translatet string next to this) 
+        /// </summary>
+        public override string getStatusString
+        {
+            get
+            {
+                string status = Configuration.Config.LanguageManager.GetTranslation("Status", "Status") + ": ";
+                if (this.isEnabled)
+                {
+                    return status + Configuration.Config.LanguageManager.GetTranslation("Active", "Active");
+                }
+
+                return status + Configuration.Config.LanguageManager.GetTranslation("Deactive", "Deactive");
+            }
+        }
+
+        /// <summary>
+        /// true if at least one available item is enabled
+        /// </summary>
+        public override bool isEnabled
+        {
+            get
+            {
+                if (this.items != null && this.items.Count > 0)
+                {
+                    foreach (OptimizerItem item in this.items)
+                    {
+                        if (item.Available && item.isEnabled)
+                        {
+                            return true;
+                        }
+                    }
+                }
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Only optaItems count, and unavailable ones are ignored. An empty list reads as
         /// optimized.
         /// </summary>
