@@ -86,7 +86,7 @@ namespace SSDFresh
         {
             // Paid licences never see the advert; this check runs again on every language change,
             // so the browser can appear or vanish at runtime.
-            if (Configuration.Config.License == Configuration.Licenses.AandBandC ||Configuration.Config.License == Configuration.Licenses.Premium)
+            if (Configuration.Config.License == AbCommons.Enums.LicenseTypeEnum.AandBandC ||Configuration.Config.License == AbCommons.Enums.LicenseTypeEnum.Premium)
             {
                 this.advertising.Visibility = System.Windows.Visibility.Hidden;
             }
@@ -169,7 +169,7 @@ namespace SSDFresh
             {
                 // Same licence test as for the advert, so only free licences get the thank-you
                 // dialog.
-                if (Configuration.Config.License != Configuration.Licenses.AandBandC && Configuration.Config.License != Configuration.Licenses.Premium)
+                if (Configuration.Config.License != AbCommons.Enums.LicenseTypeEnum.AandBandC && Configuration.Config.License != AbCommons.Enums.LicenseTypeEnum.Premium)
                 {
                     CumshawWindow cumshawWindow = new CumshawWindow();
                     // Modal, so closing waits until the dialog is dismissed; the close is never

@@ -2,14 +2,12 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.DataVisualization.Charting;
 
 namespace SSDFresh.Pages
 {
     /// <summary>
     /// Interaction logic for DriveInformation.xaml
     /// </summary>
-    public delegate void FormChanged();
     public partial class DriveInformation : UserControl
     {
         /// <summary>

@@ -19,7 +19,6 @@ using AbUpdateBugReporter;
 using Microsoft.Win32;
 using AbSettingsKeeper;
 using AbFlexTrans;
-using System.Windows.Controls.DataVisualization.Charting;
 using Controller.SmartData;
 
 namespace SSDFresh.Pages
@@ -87,7 +86,8 @@ namespace SSDFresh.Pages
                 this.textBlockErrorText.Text +="DiskNum" + control.LogicalDisks.Count;
                 createMenu();
 
-                this.tabControl.SelectedIndex=0;
+                // Drives were found; without an SSD among them the no-SSD tab (index 1) opens.
+                this.tabControl.SelectedIndex = control.existsSSD ? 0 : 1;
                 if (mainWindow != null)
                 {
                     mainWindow.activateMenu();
@@ -256,6 +256,8 @@ namespace SSDFresh.Pages
 
         private static void sendReport(string report, string appName, float currentAppVersion, LanguageInfo language, AbCommons.Enums.LicenseTypeEnum licenseType)
         {
+            DradeRia.BugReportManager manager = new DradeRia.BugReportManager(appName, currentAppVersion, licenseType, language);
+            manager.Show(new Exception(report));
         }
     }
 }
