@@ -13,13 +13,13 @@ namespace Tests
     /// </summary>
     public static class Start
     {
-        /// <summary>test.runsettings points HOME and the registry here.</summary>
-        public static readonly string Root = Path.Combine(Path.GetTempPath(), "ssdfresh-tests");
+        /// <summary>The temporary folder where test.runsettings points the registry and HOME.</summary>
+        public static readonly string Root = Path.GetDirectoryName(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") ?? "");
 
         static Start()
         {
-            if (!Environment.GetEnvironmentVariable("HOME").StartsWith(Root))
-                throw new InvalidOperationException("Run the tests with tests/test.runsettings, so they keep their home in " + Root);
+            if (Path.GetFileName(Root) != "ssdfresh-tests" || !Environment.GetEnvironmentVariable("HOME").StartsWith(Root))
+                throw new InvalidOperationException("Run the tests with tests/test.runsettings, so they keep their home and registry in a temporary folder");
             Directory.CreateDirectory(Root);
             // fsutil.exe's stand-in lies beside the tests and is found on PATH, as on Windows.
             if (!Environment.GetEnvironmentVariable("PATH").StartsWith(AppDomain.CurrentDomain.BaseDirectory))
