@@ -30,7 +30,6 @@ namespace AbCommons.Internet
     {
         public enum PostTypeEnum
         {
-            Get,
             Post
         }
 
@@ -41,7 +40,6 @@ namespace AbCommons.Internet
         public PostSubmitter()
         {
             PostItems = new Dictionary<string, string>();
-            Type = PostTypeEnum.Get;
         }
 
         /// <summary>Sends the items to Url and gives back the server's answer.</summary>
@@ -52,21 +50,13 @@ namespace AbCommons.Internet
                 pairs.Add(Uri.EscapeDataString(item.Key) + "=" + Uri.EscapeDataString(item.Value ?? ""));
             string data = string.Join("&", pairs.ToArray());
 
-            HttpWebRequest request;
-            if (Type == PostTypeEnum.Post)
-            {
-                request = (HttpWebRequest)WebRequest.Create(Url);
-                request.Method = "POST";
-                request.ContentType = "application/x-www-form-urlencoded";
-                byte[] body = Encoding.UTF8.GetBytes(data);
-                request.ContentLength = body.Length;
-                using (Stream stream = request.GetRequestStream())
-                    stream.Write(body, 0, body.Length);
-            }
-            else
-            {
-                request = (HttpWebRequest)WebRequest.Create(Url + (Url.Contains("?") ? "&" : "?") + data);
-            }
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url);
+            request.Method = "POST";
+            request.ContentType = "application/x-www-form-urlencoded";
+            byte[] body = Encoding.UTF8.GetBytes(data);
+            request.ContentLength = body.Length;
+            using (Stream stream = request.GetRequestStream())
+                stream.Write(body, 0, body.Length);
             using (WebResponse response = request.GetResponse())
             using (StreamReader reader = new StreamReader(response.GetResponseStream()))
                 return reader.ReadToEnd();

@@ -17,7 +17,6 @@ namespace AbSettingsKeeper
 {
     public class SettingEntry
     {
-        public string Name { get; set; }
         public string Value { get; set; }
 
         /// <summary>The value read as a date, or null when it is none.</summary>
@@ -45,7 +44,7 @@ namespace AbSettingsKeeper
         public SettingEntry GetEntry(string name)
         {
             string value = GetValue(name);
-            return value == null ? null : new SettingEntry { Name = name, Value = value };
+            return value == null ? null : new SettingEntry { Value = value };
         }
 
         public string GetValue(string name)
