@@ -31,6 +31,7 @@ namespace SSDFresh
                 // splash, registration or update step.
                 MessageSender.sendActivateToFirstInstance();
                 //app is already running! Exiting the application
+                Configuration.Config.Shutdown = true;
                 Application.Current.Shutdown();
                 return;
             }
@@ -108,6 +109,7 @@ namespace SSDFresh
         private void App_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
             AbUpdateBugReporter.UpdateBugReporter.ReportBug(e.Exception);
+            e.Handled = true;
             ReleaseMyMutex();
             Application.Current.Shutdown();
         }

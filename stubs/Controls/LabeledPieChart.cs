@@ -1,8 +1,10 @@
 // Stand-in for the WPF chart library Controls, which can't be had: instead of a pie, the chart
-// lists its title and each series' items by their independent value.
+// lists its title and each series' items, each with its independent and its dependent value.
+using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Controls
 {
@@ -43,12 +45,20 @@ namespace Controls
 
     public class LabeledPieSeries : ItemsControl
     {
-        public string IndependentValuePath
-        {
-            get { return DisplayMemberPath; }
-            set { DisplayMemberPath = value; }
-        }
+        public string IndependentValuePath { get; set; }
 
         public string DependentValuePath { get; set; }
+
+        // Both paths are set by now, so each item's line shows "independent: dependent".
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            MultiBinding values = new MultiBinding { StringFormat = "{0}: {1}" };
+            values.Bindings.Add(new Binding(IndependentValuePath));
+            values.Bindings.Add(new Binding(DependentValuePath));
+            FrameworkElementFactory line = new FrameworkElementFactory(typeof(TextBlock));
+            line.SetBinding(TextBlock.TextProperty, values);
+            ItemTemplate = new DataTemplate { VisualTree = line };
+        }
     }
 }
