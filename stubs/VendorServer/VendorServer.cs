@@ -1,8 +1,9 @@
 // Stand-in for the vendor's servers, which can't be had: a small local HTTP server that the code
 // reaches through http_proxy, its URLs unchanged. It answers the bug report URL
 // (/updatedata/draderia/report.php: "true" when a report with a message arrives, which it keeps as
-// <folder>/reports/report-N.txt) and serves the fonts index and font files from <folder>/fonts
-// (/updatedata/fonts/fontsindex.xml and /updatedata/fonts/<file>).
+// <folder>/reports/report-N.txt) and serves the files under <folder> as /updatedata/<path>: the
+// fonts index and font files (/updatedata/fonts/fontsindex.xml and /updatedata/fonts/<file>) and
+// the update info (/updatedata/ssdfresh/version.txt).
 // Usage: VendorServer.exe <port> <folder>
 using System;
 using System.Collections.Generic;
@@ -91,12 +92,12 @@ public class VendorServer
             Write(context.Response, 200, Encoding.UTF8.GetBytes(received ? "true" : "false"));
             return;
         }
-        const string fontsPath = "/updatedata/fonts/";
-        if (path.StartsWith(fontsPath) && context.Request.HttpMethod == "GET")
+        const string filesPath = "/updatedata/";
+        if (path.StartsWith(filesPath) && context.Request.HttpMethod == "GET")
         {
-            string name = Uri.UnescapeDataString(path.Substring(fontsPath.Length));
-            string file = Path.Combine(folder, "fonts", name);
-            if (name.IndexOfAny(new[] { '/', '\\' }) < 0 && File.Exists(file))
+            string name = Uri.UnescapeDataString(path.Substring(filesPath.Length));
+            string file = Path.Combine(folder, name);
+            if (!name.Contains("..") && name.IndexOf('\\') < 0 && File.Exists(file))
             {
                 Write(context.Response, 200, File.ReadAllBytes(file));
                 return;
