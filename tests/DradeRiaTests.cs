@@ -31,6 +31,10 @@ namespace Tests
             foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages")))
                 File.Copy(file, Path.Combine(Program, "Languages", Path.GetFileName(file)));
             Directory.CreateDirectory(Path.Combine(Vendor, "fonts"));
+            // The server's certificate for the vendor's host, trusted by Mono in this home.
+            Run("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out certificate.pem -days 30 -subj /CN=www.updates.example -addext subjectAltName=DNS:www.updates.example");
+            Run("openssl", "pkcs12 -export -out certificate.pfx -inkey key.pem -in certificate.pem -passout pass: -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
+            Run("cert-sync", "--user certificate.pem");
             server = new VendorServer(port, Vendor);
             server.Start();
         }
@@ -38,6 +42,17 @@ namespace Tests
         public void Dispose()
         {
             server.Stop();
+        }
+
+        private static void Run(string program, string arguments)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Vendor }))
+            {
+                process.StandardError.ReadToEndAsync();
+                process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
         }
 
         private static int FreePort()
@@ -143,6 +158,10 @@ namespace Tests
             string output = Drive("report", "System.ArgumentException - Font 'Sample Sans' does not support style 'Bold'.", "print:lblHeadline2", "click:btnInstall");
             Assert.Contains("FontsDownloadForm print lblHeadline2: A font is not installed correctly: Sample Sans", output);
             Assert.Equal(font, File.ReadAllBytes(Path.Combine(Program, "fonts", "SampleSans.ttf")));
+            // The index, which names what is installed, comes over TLS only.
+            string access = File.ReadAllText(Path.Combine(Vendor, "access.log"));
+            Assert.Contains("CONNECT www.updates.example:443", access);
+            Assert.DoesNotContain("fontsindex", access);
 
             // Installed with the right hash, the font is not offered again; the German message
             // names the same font.

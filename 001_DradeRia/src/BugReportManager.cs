@@ -165,7 +165,7 @@ namespace DradeRia
                 if (!isOnline) return false;
 
                 XmlDocument xmlDoc = new XmlDocument();
-                using (XmlTextReader reader = new XmlTextReader("http://www.updates.example/updatedata/fonts/fontsindex.xml"))
+                using (XmlTextReader reader = new XmlTextReader("https://www.updates.example/updatedata/fonts/fontsindex.xml"))
                 {
                     reader.DtdProcessing = DtdProcessing.Ignore;
                     xmlDoc.Load(reader);
