@@ -59,7 +59,7 @@ namespace Tests
         [Fact]
         public void RegistryItemBackupRestoresValuesAndNeedsEveryKey()
         {
-            Assert.Equal("False True|True 1 N|True 0 Y|False", Start.Run(() =>
+            Assert.Equal("False True False False False|True 1 N|True 0 Y|False|True Trim", Start.Run(() =>
             {
                 Set("A", 0);
                 Set("B", "Y");
@@ -68,13 +68,19 @@ namespace Tests
                 RegKey a = new RegKey(Registry.CurrentUser, Path, "A", RegistryValueKind.DWord, 1, 0, false, false, false);
                 RegKey b = new RegKey(Registry.CurrentUser, Path, "B", RegistryValueKind.String, "N", "Y", false, false, false);
                 RegKey missing = new RegKey(Registry.CurrentUser, Path + @"\Missing", "C", RegistryValueKind.DWord, 1, 0, false, false, false);
-                string available = new RegistryItem("x", "x", new List<RegKey> { a, missing }, engine).Available + " " + new RegistryItem("x", "x", new List<RegKey> { a, b }, engine).Available;
+                RegistryItem noKey = new RegistryItem("x", "x", (RegKey)null, engine);
+                string available = new RegistryItem("x", "x", new List<RegKey> { a, missing }, engine).Available + " " + new RegistryItem("x", "x", new List<RegKey> { a, b }, engine).Available
+                    + " " + new RegistryItem("x", "x", missing, engine).Available + " " + noKey.Available + " " + noKey.isEnabled;
                 RegistryItem item = new RegistryItem("Both", "Both", new List<RegKey> { a, b }, engine);
                 item.optimize(false);
                 string optimized = item.isOptimized + " " + Registry.CurrentUser.OpenSubKey(Path).GetValue("A") + " " + Registry.CurrentUser.OpenSubKey(Path).GetValue("B");
                 item.restore(false);
                 string restored = item.restore(false) + " " + Registry.CurrentUser.OpenSubKey(Path).GetValue("A") + " " + Registry.CurrentUser.OpenSubKey(Path).GetValue("B");
-                return available + "|" + optimized + "|" + (item.isEnabled && !item.backupExists) + restored.Substring(restored.IndexOf(' ')) + "|" + item.restore(false);
+                // A trim backup is kept in the file beside the others.
+                string trim = engine.backup(new Controller.BackupItems.FsutilBackupItem("Trim", 1)) + " ";
+                BackupEngine next = new BackupEngine();
+                next.initial();
+                return available + "|" + optimized + "|" + (item.isEnabled && !item.backupExists) + restored.Substring(restored.IndexOf(' ')) + "|" + item.restore(false) + "|" + trim + next.getBackupItem("Trim").Name;
             }));
         }
 
@@ -101,7 +107,7 @@ namespace Tests
         [Fact]
         public void GroupCountsOnlyAvailableChildrenAndRestoresPastAFailure()
         {
-            Assert.Equal("True True False|True|False True 0", Start.Run(() =>
+            Assert.Equal("True True False|True|False False True 0", Start.Run(() =>
             {
                 Set("A", 0);
                 BackupEngine engine = new BackupEngine();
@@ -115,14 +121,16 @@ namespace Tests
                 group.optimize(false);
                 string optimized = group.isOptimized.ToString();
                 Registry.CurrentUser.DeleteSubKeyTree(Path + @"\Gone");
-                return before + "|" + optimized + "|" + group.restore(false) + " " + gone.backupExists + " " + Registry.CurrentUser.OpenSubKey(Path).GetValue("A");
+                string reported = "";
+                group.itemChanged += (success, error) => reported = success.ToString();
+                return before + "|" + optimized + "|" + group.restore(true) + " " + reported + " " + gone.backupExists + " " + Registry.CurrentUser.OpenSubKey(Path).GetValue("A");
             }));
         }
 
         [Fact]
         public void StartEnablesADisabledWmiServiceAndSurvivesADamagedBackupFile()
         {
-            Assert.Equal("2 Running 9", Start.Run(() =>
+            Assert.Equal("2 Running 9 True not a zip", Start.Run(() =>
             {
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\Winmgmt", true))
                     key.SetValue("Start", 4);
@@ -130,7 +138,9 @@ namespace Tests
                 SSDControl control = new SSDControl();
                 control.initial();
                 return Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\Winmgmt").GetValue("Start") + " "
-                    + System.ServiceProcess.ServiceController.GetServices().Single(s => s.ServiceName == "Winmgmt").Status + " " + control.Items.Count(i => !i.backupExists);
+                    + System.ServiceProcess.ServiceController.GetServices().Single(s => s.ServiceName == "Winmgmt").Status + " " + control.Items.Count(i => !i.backupExists)
+                    // The file it could not read is kept: no change is made without a backup.
+                    + " " + (control.Items.Single(i => i.DisplayName == "Boot defragmentation").optimize(false) == null) + " " + File.ReadAllText(Configuration.Config.PathToBackupFile);
             }));
         }
     }

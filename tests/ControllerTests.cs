@@ -33,7 +33,7 @@ namespace Tests
         private static string State()
         {
             return string.Join(" ",
-                Value(@"SYSTEM\ControlSet001\Control\FileSystem", "NtfsDisableLastAccessUpdate"),
+                Value(@"SYSTEM\CurrentControlSet\Control\FileSystem", "NtfsDisableLastAccessUpdate"),
                 Value(@"SYSTEM\CurrentControlSet\Control\Session Manager\Memory Management\PrefetchParameters", "EnableSuperFetch"),
                 Value(@"SYSTEM\CurrentControlSet\Control\Session Manager\Memory Management\PrefetchParameters", "EnablePrefetcher"),
                 Value(@"SOFTWARE\Microsoft\Dfrg\BootOptimizeFunction", "Enable"),

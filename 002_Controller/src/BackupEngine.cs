@@ -69,6 +69,11 @@ namespace Controller
         {
             if (bContainer == null)
             {
+                // A backup file that could not be read is kept rather than overwritten.
+                if (File.Exists(Configuration.Config.PathToBackupFile))
+                {
+                    return false;
+                }
                 bContainer = new BackupContainer();
             }
             if (bContainer.Items == null)
@@ -134,6 +139,11 @@ namespace Controller
                     File.Copy(tempFilePath, Configuration.Config.PathToBackupFile, true);
                 }
                 File.Delete(tempFilePath);
+            }
+            else if (!success && File.Exists(Configuration.Config.PathToBackupFile))
+            {
+                // With no earlier file to go back to, the partly written one is removed.
+                File.Delete(Configuration.Config.PathToBackupFile);
             }
             return success;
 

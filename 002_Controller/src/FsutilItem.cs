@@ -178,10 +178,13 @@ namespace Controller
             psi.RedirectStandardOutput = true;
             psi.UseShellExecute = false;
 
-            Process query = Process.Start(psi);
-            // The output is read to the end before WaitForExit so the process can finish writing.
-            string outp = query.StandardOutput.ReadToEnd(); // readout the whole output
-            query.WaitForExit();
+            string outp;
+            using (Process query = Process.Start(psi))
+            {
+                // The output is read to the end before WaitForExit so the process can finish writing.
+                outp = query.StandardOutput.ReadToEnd(); // readout the whole output
+                query.WaitForExit();
+            }
             // The 23rd character of the query output is taken as the setting: 0 means trim is
             // active, 1 means it is off.
             char c = outp[22]; // 23th -> deactivate state
@@ -217,8 +220,10 @@ namespace Controller
 
 
 
-            Process query = Process.Start(psi);
-            query.WaitForExit();
+            using (Process query = Process.Start(psi))
+            {
+                query.WaitForExit();
+            }
 
             // Success is judged by querying fsutil again, not by the exit code; this also keeps
             // the activated field up to date for the status getters.
@@ -243,8 +248,10 @@ namespace Controller
             psi.RedirectStandardOutput = true;
             psi.UseShellExecute = false;
 
-            Process query = Process.Start(psi);
-            query.WaitForExit();
+            using (Process query = Process.Start(psi))
+            {
+                query.WaitForExit();
+            }
 
             // Same re-query as in activate(): success means fsutil now reports trim as off.
             activated = isActivated();

@@ -42,14 +42,14 @@ namespace Controller
             if (os.Platform == PlatformID.Win32Windows)
             {
 
-                // The 9x family is told apart by the minor version only.
+                // The 9x family is told apart by the minor version, 98 SE by its build.
                 switch (vs.Minor)
                 {
                     case 0:
                         operatingSystem = "95";
                         break;
                     case 10:
-                        if (vs.Revision.ToString() == "2222A")
+                        if (vs.Build == 2222)
                         {
                             operatingSystem = "98SE";
                         }

@@ -47,6 +47,7 @@ namespace Controller
             get { return items; }
             // Setting the list repeats the availability check from the constructor.
             set { items = value;
+            available = false;
             if (items != null)
             {
                 foreach (OptimizerItem item in items)
@@ -227,9 +228,8 @@ namespace Controller
             }
             if (throwEvent)
             {
-                // The event always reports success; only the return value shows whether a child
-                // failed.
-                OnChange(true, null);
+                // The event reports a failing child, as the return value does.
+                OnChange(ok, ok ? null : "Restore failed " + DisplayName);
             }
             return ok;
         }

@@ -271,6 +271,13 @@ namespace Controller
                     Logging.Log(e.ToString());
                     return false;
                 }
+                finally
+                {
+                    if (rKey != null)
+                    {
+                        rKey.Close();
+                    }
+                }
                 return false;
             }
         }

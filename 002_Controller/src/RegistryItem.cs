@@ -84,7 +84,10 @@ namespace Controller
         public RegistryItem(string dName, String descript, RegKey k, BackupEngine backupE)
         {
             List<RegKey> keysL = new List<RegKey>();
-            keysL.Add(k);
+            if (k != null)
+            {
+                keysL.Add(k);
+            }
             try
             {
                 backupEngine = backupE;
@@ -95,7 +98,7 @@ namespace Controller
                 {
                     backupItem = backupEngine.getBackupItem(displayName);
                 }
-                available = true;
+                available = k != null && k.isAvailable;
             }
             catch (Exception e)
             {

@@ -211,7 +211,7 @@ namespace Controller
 			
 			String descriptionAccessTime = "NtfsAccessTime";
             String txtAccessTime = "NtfsAccessTimeDescription"; 
-			RegKey regEditAccessTime = new RegKey(Registry.LocalMachine, "SYSTEM\\ControlSet001\\Control\\FileSystem", "NtfsDisableLastAccessUpdate", RegistryValueKind.DWord, "1", "0", true, false, true);
+			RegKey regEditAccessTime = new RegKey(Registry.LocalMachine, "SYSTEM\\CurrentControlSet\\Control\\FileSystem", "NtfsDisableLastAccessUpdate", RegistryValueKind.DWord, "1", "0", true, false, true);
             ntfsAccessTime = new RegistryItem(descriptionAccessTime, txtAccessTime, regEditAccessTime, this.backupEngine);
             if (this.ntfsAccessTime.Available)
             {

@@ -8,6 +8,7 @@ namespace Controller.BackupItems
     /// </summary>
      [XmlInclude(typeof(RegistryBackupItem))]
      [XmlInclude(typeof(ServiceBackupItem))]
+     [XmlInclude(typeof(FsutilBackupItem))]
 
      [Serializable]
     public abstract class IBackupItem
