@@ -84,23 +84,31 @@ namespace Tests
             }));
         }
 
+        private static string Reported(OptimizerItem item)
+        {
+            string reported = "";
+            item.itemChanged += (success, error) => reported = success.ToString();
+            item.optimize(true);
+            return reported;
+        }
+
         [Fact]
         public void AFailedBackupStopsTheChange()
         {
-            Assert.Equal("Backup failed! Backup failed!|Y services 2", Start.Run(() =>
+            Assert.Equal("Backup failed! Changing failed! Backup failed!|Y services 2|False", Start.Run(() =>
             {
                 SSDControl control = new SSDControl();
                 control.initial();
                 // The backup file cannot be written where a folder stands.
                 Directory.CreateDirectory(Configuration.Config.PathToBackupFile);
                 string errors = "";
-                foreach (OptimizerItem item in control.Items.Where(i => i.DisplayName == "Boot defragmentation" || i.DisplayName == "Defragmentation"))
+                foreach (OptimizerItem item in control.Items.Where(i => i.DisplayName == "Boot defragmentation" || i.DisplayName == "Defragmentation" || i.DisplayName == "Prefetch and Superfetch"))
                 {
                     item.itemChanged += (success, error) => errors += (success ? "changed" : error) + " ";
                     item.optimize(true);
                 }
                 return errors.Trim() + "|" + Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Dfrg\BootOptimizeFunction").GetValue("Enable")
-                    + " services " + Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\defragsvc").GetValue("Start");
+                    + " services " + Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\defragsvc").GetValue("Start") + "|" + Reported(control);
             }));
         }
 

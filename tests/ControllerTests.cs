@@ -141,6 +141,17 @@ namespace Tests
                 control.restore(true);
                 return optimized + "|" + control.backupExists + " " + control.NumOptimized + " " + State();
             }));
+
+            // An item whose key is gone fails to restore, and the event says so.
+            Assert.Equal("False False", Start.Run(() =>
+            {
+                SSDControl control = Initialized();
+                control.optimize(false);
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\Dfrg\BootOptimizeFunction");
+                string reported = "";
+                control.itemChanged += (success, error) => reported = success.ToString();
+                return control.restore(true) + " " + reported;
+            }));
         }
     }
 }

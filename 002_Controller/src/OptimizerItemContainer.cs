@@ -180,6 +180,7 @@ namespace Controller
             {
                 return null;
             }
+            bool ok = true;
             foreach (OptimizerItem item in items)
             {
                 // Only available children that are not yet optimized are changed, so optimized
@@ -189,13 +190,17 @@ namespace Controller
                     // Children raise no events, so at most one event comes from the group. Their
                     // return values are dropped because each child keeps its own backup.
                     item.optimize(false); // not throw event
+                    if (!item.isOptimized)
+                    {
+                        ok = false;
+                    }
                 }
             }
 
             if (throwEvent)
             {
-                // Always reported as a success, whatever the results of the children.
-                OnChange(true, null);
+                // A child that is still not optimized is reported as a failure.
+                OnChange(ok, ok ? null : "Changing failed!");
             }
             return null;
         }

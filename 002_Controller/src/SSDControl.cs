@@ -468,6 +468,7 @@ namespace Controller
 			// Set before the loop so that each child's optimize(true) event is swallowed by
 			// child_itemChanged.
 			this.changeAll = true;
+            bool success = true;
 
             // Optimierungen durchführen
             foreach (OptimizerItem item in this.optaItems)
@@ -475,6 +476,10 @@ namespace Controller
                 if (!item.isOptimized)
                 {
                     item.optimize(true);
+                    if (!item.isOptimized)
+                    {
+                        success = false;
+                    }
                 }
             }
 
@@ -482,7 +487,7 @@ namespace Controller
 			
             if (throwEvent)
             {
-                this.OnChange(true, null);
+                this.OnChange(success, success ? null : "Changing failed!");
             }
 			
 			return null;
@@ -516,7 +521,7 @@ namespace Controller
 
             if (throwEvent)
             {
-                this.OnChange(true, null);
+                this.OnChange(success, success ? null : "Restore failed " + DisplayName);
             }
 
             return success;
