@@ -249,8 +249,9 @@ namespace SSDFresh.Pages
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MyLog.Logging.Log(ex);
             }
         }
 

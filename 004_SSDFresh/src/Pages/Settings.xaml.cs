@@ -64,9 +64,10 @@ namespace SSDFresh.Pages
         private void commandLinkUpdate_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             AbUpdater.ManualUpdateCheck uc = new AbUpdater.ManualUpdateCheck(Config.ApplicationName, Config.fVersion, Config.License, Config.LanguageManager.LanguageInfo, Config.SettingsKeeper);
-            GuiBasedUpdateCheck guiUc = new GuiBasedUpdateCheck(uc, Config.LanguageManager.LanguageInfo) { StartPosition = FormStartPosition.CenterParent };
-
-            guiUc.ShowDialog();
+            using (GuiBasedUpdateCheck guiUc = new GuiBasedUpdateCheck(uc, Config.LanguageManager.LanguageInfo) { StartPosition = FormStartPosition.CenterParent })
+            {
+                guiUc.ShowDialog();
+            }
         }
 
         private void commandLinkSupport_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
