@@ -56,7 +56,7 @@ namespace Tests
                 Start.Run(() =>
                 {
                     SSDControl control = Initialized();
-                    return string.Join("|", control.LogicalDisks.Select(d => string.Join(" ", d, d.FileSystem, d.Size, d.FreeSpace, d.Drive.Name, d.Drive.InterfacecType, d.Drive.Size, d.Drive.PartitionsNumber, d.Drive.isSSD ? "SSD" : "HDD")))
+                    return string.Join("|", control.LogicalDisks.Select(d => string.Join(" ", d, d.FileSystem, d.Size, d.FreeSpace, d.Drive.Name, d.Drive.InterfaceType, d.Drive.Size, d.Drive.PartitionsNumber, d.Drive.isSSD ? "SSD" : "HDD")))
                         + "|" + control.existsSSD + "|" + control.getDriveReport();
                 }));
 

@@ -19,7 +19,7 @@ namespace Controller.SmartData
         };
 
         public string Name { get; set; }
-        public string InterfacecType { get; set; }
+        public string InterfaceType { get; set; }
         public decimal Size { get; set; }
         public string PNPDeviceID { get; set; }
         public string DeviceID { get; set; }

@@ -29,12 +29,12 @@ namespace Controller.SmartData
                 {
                     if (drive["InterfaceType"] != null)
                     {
-                        disk.InterfacecType = drive["InterfaceType"].ToString();
+                        disk.InterfaceType = drive["InterfaceType"].ToString();
                     }
                 }
                 catch (Exception)
                 {
-                    disk.InterfacecType = "";
+                    disk.InterfaceType = "";
                 }
                 try
                 {
@@ -120,14 +120,13 @@ namespace Controller.SmartData
                         ushort[] capabilitiesArray = (ushort[])capabilities;
                         foreach(ushort capabilityUshort in capabilitiesArray)
                         {
-                            int capabilityInt = (int)capabilityUshort;
+                            int capabilityInt = capabilityUshort;
                             if(Enum.IsDefined(typeof(Capability), capabilityInt))
                             {
                                 object enumConverted = Enum.ToObject(typeof(Capability), capabilityInt);
                                 if(enumConverted != null)
                                 {
-                                    Capability capabilityEnum = (Capability)enumConverted;
-                                    capabilityList.Add(capabilityEnum);
+                                    capabilityList.Add((Capability)enumConverted);
                                 }
                             }
                         }
@@ -149,28 +148,28 @@ namespace Controller.SmartData
             if (allDrives.Count > 0)
             {
                 ManagementObjectSearcher smartData = new ManagementObjectSearcher(@"root\WMI", @"SELECT * FROM MSStorageDriver_ATAPISmartData");
-                ManagementObjectSearcher testTrigger = new ManagementObjectSearcher(@"root\WMI", @"SELECT * FROM MSStorageDriver_FailurePredictThresholds");
+                ManagementObjectSearcher thresholds = new ManagementObjectSearcher(@"root\WMI", @"SELECT * FROM MSStorageDriver_FailurePredictThresholds");
                 
-                ManagementObjectCollection coll1 = smartData.Get();
-                ManagementObjectCollection coll2 = testTrigger.Get();
+                ManagementObjectCollection smartDataCollection = smartData.Get();
+                ManagementObjectCollection thresholdsCollection = thresholds.Get();
                 
-                ManagementObjectCollection.ManagementObjectEnumerator enu = coll1.GetEnumerator();
-                ManagementObjectCollection.ManagementObjectEnumerator enu1 = coll2.GetEnumerator();
+                ManagementObjectCollection.ManagementObjectEnumerator smartDataEnumerator = smartDataCollection.GetEnumerator();
+                ManagementObjectCollection.ManagementObjectEnumerator thresholdsEnumerator = thresholdsCollection.GetEnumerator();
                 
                 // The two WMI result sets are walked in step and paired by position alone,
                 // assuming both list disks in the same order; the loop stops at the shorter set,
                 // so a disk with data but no thresholds entry gets no attributes.
-                while (enu.MoveNext() && enu1.MoveNext())
+                while (smartDataEnumerator.MoveNext() && thresholdsEnumerator.MoveNext())
                 {
                     try
                     {
-                        ManagementObject mo = (ManagementObject)enu.Current;
-                        ManagementObject mo1 = (ManagementObject)enu1.Current;
-                        byte[] arrVendorSpecific = (byte[])mo.GetPropertyValue("VendorSpecific");
-                        byte[] arrVendorSpecific1 = (byte[])mo1.GetPropertyValue("VendorSpecific");
+                        ManagementObject smartDataObject = (ManagementObject)smartDataEnumerator.Current;
+                        ManagementObject thresholdsObject = (ManagementObject)thresholdsEnumerator.Current;
+                        byte[] arrVendorSpecific = (byte[])smartDataObject.GetPropertyValue("VendorSpecific");
+                        byte[] thresholdsVendorSpecific = (byte[])thresholdsObject.GetPropertyValue("VendorSpecific");
 
-                        List<SmartAttribute> smartAttributes = getSmartData(arrVendorSpecific, arrVendorSpecific1);
-                        string instanceName = (string)mo["InstanceName"];
+                        List<SmartAttribute> smartAttributes = getSmartData(arrVendorSpecific, thresholdsVendorSpecific);
+                        string instanceName = (string)smartDataObject["InstanceName"];
                         foreach(Drive drive in allDrives)
                         {
                             string driveName = drive.PNPDeviceID;
@@ -198,8 +197,7 @@ namespace Controller.SmartData
 
         /// <summary>
         /// Only volumes that can be traced volume -&gt; partition -&gt; physical drive are
-        /// returned, each with its Drive attached; the ssdOnly argument is not read in the shown
-        /// code.
+        /// returned, each with its Drive attached; the ssdOnly argument is not read.
         /// </summary>
         public static List<LogicalDisk> getLogicalDisks(bool ssdOnly)
         {
@@ -242,7 +240,7 @@ namespace Controller.SmartData
         private static Dictionary<string, string> getLogicalDiskPartitionLink()
         {
             ManagementObjectSearcher logicalDriveToPartition = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDiskToPartition");
-            Dictionary<string, string> scoetankFotoPartition = new Dictionary<string, string>();
+            Dictionary<string, string> linksLogicalDiskPartition = new Dictionary<string, string>();
             foreach (ManagementObject drive in logicalDriveToPartition.Get())
             {
                 try
@@ -271,14 +269,14 @@ namespace Controller.SmartData
                     {
                         // Keyed by volume id; a volume appearing twice makes Add throw, and the
                         // catch then drops that second row.
-                        scoetankFotoPartition.Add(disk, partition);
+                        linksLogicalDiskPartition.Add(disk, partition);
                     }
                 }
                 catch (Exception)
                 {
                 }
             }
-            return scoetankFotoPartition;
+            return linksLogicalDiskPartition;
         }
 
         private static Dictionary<string, string> getDiskDrivePartitionLink()
@@ -436,15 +434,15 @@ namespace Controller.SmartData
             return resultDisks;
         }
 
-        private static List<SmartAttribute> getSmartData(byte[] arrVendorSpecific, byte[] arrVendorSpecific1)
+        private static List<SmartAttribute> getSmartData(byte[] arrVendorSpecific, byte[] thresholdsVendorSpecific)
         {
             List<SmartAttribute> smartAttributes = new List<SmartAttribute>();
             int j = 2;
             // Parsing starts at offset 2 of both buffers and each FromBytes call advances j by 12,
             // so attribute records are read at 2, 14, 26 and so on until either buffer runs out.
-            while ((j < arrVendorSpecific.Length) && (j < arrVendorSpecific1.Length))
+            while ((j < arrVendorSpecific.Length) && (j < thresholdsVendorSpecific.Length))
             {
-                SmartAttribute att = FromBytes(arrVendorSpecific, arrVendorSpecific1, ref j, 12);
+                SmartAttribute att = FromBytes(arrVendorSpecific, thresholdsVendorSpecific, ref j, 12);
                 if (att != null)
                 {
                     smartAttributes.Add(att);
@@ -453,7 +451,7 @@ namespace Controller.SmartData
             return smartAttributes;
         }
 
-        private static SmartAttribute FromBytes(byte[] arrVendorSpecific, byte[] arrVendorSpecific1, ref int offset, int count)
+        private static SmartAttribute FromBytes(byte[] arrVendorSpecific, byte[] thresholdsVendorSpecific, ref int offset, int count)
         {
             try
             {
@@ -462,17 +460,17 @@ namespace Controller.SmartData
                 // thresholds buffer, so these bounds checks keep every index in range; returning
                 // null still advances the offset through the finally block.
                 if (offset + 6 >= arrVendorSpecific.Length) return null;
-                if (offset + 5 >= arrVendorSpecific1.Length) return null;
-                byte i = arrVendorSpecific[offset];
+                if (offset + 5 >= thresholdsVendorSpecific.Length) return null;
+                byte id = arrVendorSpecific[offset];
                 // An id of zero marks an unused slot; it is skipped but the offset still moves on,
                 // so later records are still read.
-                if (i == 0)
+                if (id == 0)
                 {
                     return null;
                 }
 
-                result.Id = i;
-                result.HexId = Convert.ToString(i, 16);
+                result.Id = id;
+                result.HexId = Convert.ToString(id, 16);
                 result.Status = arrVendorSpecific[offset + 1];
                 // Within a 12-byte record: byte 0 is the id, 1 the status, 3 the current value, 4
                 // the worst value, and 5 and 6 the first two raw bytes; byte 2 is not read.
@@ -483,9 +481,9 @@ namespace Controller.SmartData
                 result.RawValue2 = arrVendorSpecific[offset + 6];
 
                 result.Name = Convert.ToString(SmartAttributeType.Undefined);
-                if (Enum.IsDefined(typeof(SmartAttributeType), i))
+                if (Enum.IsDefined(typeof(SmartAttributeType), id))
                 {
-                    object enumObject = Enum.ToObject(typeof(SmartAttributeType), i);
+                    object enumObject = Enum.ToObject(typeof(SmartAttributeType), id);
                     if (enumObject != null)
                     {
                         result.Name = Convert.ToString((SmartAttributeType)enumObject);
@@ -494,9 +492,9 @@ namespace Controller.SmartData
 
                 // The threshold is taken only when the thresholds record carries the same id at
                 // the same offset; otherwise Threshold stays 0.
-                if (i == arrVendorSpecific1[offset])
+                if (id == thresholdsVendorSpecific[offset])
                 {
-                    result.Threshold = arrVendorSpecific1[offset + 1];
+                    result.Threshold = thresholdsVendorSpecific[offset + 1];
                 }
                 else
                 {

@@ -63,9 +63,7 @@ namespace Controller.SmartData
         {
             get
             {
-                byte RawValue1 = rawValue1;
-                String result = RawValue1.ToString() + " " + RawValue2.ToString();
-                return result;
+                return RawValue1.ToString() + " " + RawValue2.ToString();
             }
         }
 

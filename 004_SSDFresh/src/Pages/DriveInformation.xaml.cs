@@ -19,7 +19,7 @@ namespace SSDFresh.Pages
         /// Replaced on every chart load. The chart binds through DataContext, not through this
         /// field.
         /// </summary>
-        private ObservableCollection<MemoryUsage> cities
+        private ObservableCollection<MemoryUsage> memoryUsages
             = new ObservableCollection<MemoryUsage>();
 
         private Controller.SmartData.LogicalDisk disk;
@@ -61,16 +61,16 @@ namespace SSDFresh.Pages
                         textBox_SSD.Content = Configuration.Config.LanguageManager.GetTranslation("DriveInformation.Yes", "yes");
                     else
                         textBox_SSD.Content = Configuration.Config.LanguageManager.GetTranslation("DriveInformation.No", "no");
-                    if (!string.IsNullOrEmpty(disk.Drive.InterfacecType))
+                    if (!string.IsNullOrEmpty(disk.Drive.InterfaceType))
                     {
-                        textBox_DriveType.Content = disk.Drive.InterfacecType;
+                        textBox_DriveType.Content = disk.Drive.InterfaceType;
                     }
                     else
                     {
                         textBox_DriveType.Content = Configuration.Config.LanguageManager.GetTranslation("DriveInformation.NotAvailable", "Not available");
                     }
-                    decimal rational = disk.Drive.Size / 1073741824;
-                    textBox_DriveSize.Content = Math.Round(rational, 2).ToString() + " GB";
+                    decimal driveGigabytes = disk.Drive.Size / 1073741824;
+                    textBox_DriveSize.Content = Math.Round(driveGigabytes, 2).ToString() + " GB";
                     textBox_PartitionNumber.Content = disk.Drive.PartitionsNumber;
                 }
 					 // These values come from the logical disk, so they are filled even when Drive
@@ -90,8 +90,8 @@ namespace SSDFresh.Pages
 					 }
 					decimal size = disk.Size;
 					// 1073741824 is 2^30, so 500107862016 bytes show as 465.76 GB.
-					decimal rational2 = size / 1073741824;
-					textBox_DiskSize.Content = Math.Round(rational2, 2).ToString() + " GB";
+					decimal diskGigabytes = size / 1073741824;
+					textBox_DiskSize.Content = Math.Round(diskGigabytes, 2).ToString() + " GB";
 					decimal freespace = disk.FreeSpace;
 					// Used space is derived as size minus free space. The chart gets only these
 					// two slices.
@@ -106,25 +106,25 @@ namespace SSDFresh.Pages
         /// </summary>
         private void LoadPieChartData(decimal freeData, decimal usedData)
         {
-            decimal usedRational = usedData / 1073741824;
-            decimal freeRational = freeData / 1073741824;
-            cities = new ObservableCollection<MemoryUsage>() 
+            decimal usedGigabytes = usedData / 1073741824;
+            decimal freeGigabytes = freeData / 1073741824;
+            memoryUsages = new ObservableCollection<MemoryUsage>() 
             { 
                 new MemoryUsage() 
                 { 
                     Name= Configuration.Config.LanguageManager.GetTranslation("DriveInformation.UsedDiskSpace", "Used disk space"),
-                    Size = Math.Round(usedRational, 2),
-                    Label = Math.Round(usedRational, 2) + " GB"
+                    Size = Math.Round(usedGigabytes, 2),
+                    Label = Math.Round(usedGigabytes, 2) + " GB"
                 } , 
                 new MemoryUsage() 
                 { 
                     Name= Configuration.Config.LanguageManager.GetTranslation("DriveInformation.FreeDiskSpace", "Free disk space"),
-                    Size = Math.Round(freeRational, 2),
-                    Label = Math.Round(freeRational, 2) + " GB"
+                    Size = Math.Round(freeGigabytes, 2),
+                    Label = Math.Round(freeGigabytes, 2) + " GB"
                 } 
             };
             // The series ItemsSource is {Binding}, so replacing the DataContext redraws the chart.
-            this.DataContext = cities;
+            this.DataContext = memoryUsages;
         }
         private void buttonSmart_Click(object sender, RoutedEventArgs e)
         {
