@@ -96,7 +96,7 @@ namespace Controller
         private bool save()
         {
             // For example, C:\data\backup.zip gives the temporary copy C:\data\backup.temp.
-            string directory = Path.Combine(Path.GetDirectoryName(Configuration.Config.PathToBackupFile));
+            string directory = Path.GetDirectoryName(Configuration.Config.PathToBackupFile);
             string tempFileName = Path.GetFileNameWithoutExtension(Configuration.Config.PathToBackupFile) + ".temp";
             string tempFilePath = Path.Combine(directory, tempFileName);
 
@@ -166,9 +166,7 @@ namespace Controller
 
             // Backups are matched by name; if several share a name, Find returns the first one
             // added.
-            IBackupItem item = bContainer.Items.Find((p) => p.Name == name);
-
-            return item;
+            return bContainer.Items.Find((p) => p.Name == name);
         }
         /// <summary>
         /// Delete a backup object from backup file

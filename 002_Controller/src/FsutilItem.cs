@@ -178,19 +178,17 @@ namespace Controller
             psi.RedirectStandardOutput = true;
             psi.UseShellExecute = false;
 
-            string outp;
+            string output;
             using (Process query = Process.Start(psi))
             {
                 // The output is read to the end before WaitForExit so the process can finish writing.
-                outp = query.StandardOutput.ReadToEnd(); // readout the whole output
+                output = query.StandardOutput.ReadToEnd(); // readout the whole output
                 query.WaitForExit();
             }
             // The 23rd character of the query output is taken as the setting: 0 means trim is
             // active, 1 means it is off.
-            char c = outp[22]; // 23th -> deactivate state
-            String ln = c.ToString();
             // A character that is not a digit throws a FormatException here.
-            int i = Convert.ToInt32(ln);
+            int i = Convert.ToInt32(output[22].ToString()); // 23th -> deactivate state
             if (i == 0)
             {
                 return true;
@@ -220,9 +218,9 @@ namespace Controller
 
 
 
-            using (Process query = Process.Start(psi))
+            using (Process process = Process.Start(psi))
             {
-                query.WaitForExit();
+                process.WaitForExit();
             }
 
             // Success is judged by querying fsutil again, not by the exit code; this also keeps
@@ -248,9 +246,9 @@ namespace Controller
             psi.RedirectStandardOutput = true;
             psi.UseShellExecute = false;
 
-            using (Process query = Process.Start(psi))
+            using (Process process = Process.Start(psi))
             {
-                query.WaitForExit();
+                process.WaitForExit();
             }
 
             // Same re-query as in activate(): success means fsutil now reports trim as off.

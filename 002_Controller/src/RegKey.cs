@@ -438,21 +438,18 @@ namespace Controller
                     {
 
                         // An existing value is saved with created set to false.
-                        RegKeyBackupItem backup = new RegKeyBackupItem(key, path, valueName, type, val, false);
-                        return backup;
+                        return new RegKeyBackupItem(key, path, valueName, type, val, false);
                     }
                 }
                 // A missing path or value is saved with a null value and created set to true.
-                RegKeyBackupItem backup1 = new RegKeyBackupItem(key, path, valueName, type, null, true);
-                return backup1;
+                return new RegKeyBackupItem(key, path, valueName, type, null, true);
 
             }
             catch (Exception e)
             {
                 Logging.Log(e.ToString());
                 // A read error is recorded in the same way as a missing value.
-                RegKeyBackupItem backup1 = new RegKeyBackupItem(key, path, valueName, type, null, true);
-                return backup1;
+                return new RegKeyBackupItem(key, path, valueName, type, null, true);
             }
             finally
             {

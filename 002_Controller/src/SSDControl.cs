@@ -14,7 +14,7 @@ using Controller.SmartData;
 namespace Controller
 {
     /// <summary>
-    /// Aggregates every tuning item. Items holds all of them; optaItems holds only those that
+    /// Aggregates every tuning item. Items holds all of them; optimizeAllItems holds only those that
     /// optimize() applies in bulk and that isOptimized checks.
     /// </summary>
     public class SSDControl : OptimizerItem
@@ -33,7 +33,7 @@ namespace Controller
         /// Items marked Manually (indexing, system restore) are never added here, so bulk
         /// optimization leaves them alone.
         /// </summary>
-        private List<OptimizerItem> optaItems = new List<OptimizerItem>();
+        private List<OptimizerItem> optimizeAllItems = new List<OptimizerItem>();
 		
 		#region properties
 
@@ -62,7 +62,7 @@ namespace Controller
 		private ServiceItem indexService;
 		
 		private RegistryItem ntfsAccessTime;
-        private OptimizerItemContainer prefech;	
+        private OptimizerItemContainer prefetch;	
 		private RegistryItem bootDefrag;
 		private RegistryItem eventLogging;
 		private RegistryItem systemrestore;
@@ -144,7 +144,7 @@ namespace Controller
                     if (this.indexService.Available)
                     {
                         this.indexService.itemChanged += new ItemChanged(this.child_itemChanged);
-                        // Manually keeps indexing out of optaItems: it appears in the list but is
+                        // Manually keeps indexing out of optimizeAllItems: it appears in the list but is
                         // not switched by optimize().
                         this.indexService.Manually = true;
                         this.Items.Add(this.indexService);
@@ -169,7 +169,7 @@ namespace Controller
                     if (this.defragmentationService.Available)
                     {
                         this.defragmentationService.itemChanged += new ItemChanged(this.child_itemChanged);
-                        this.optaItems.Add(this.defragmentationService);
+                        this.optimizeAllItems.Add(this.defragmentationService);
 
                         this.Items.Add(this.defragmentationService);
                     }
@@ -190,15 +190,15 @@ namespace Controller
                 if (superfetch != null)
                 {
                     ServiceItem superfetchService = new ServiceItem(superfetch, new List<String>() { ServiceItem.StartMode.Manual, ServiceItem.StartMode.Disabled }, ServiceControllerStatus.Stopped, this.backupEngine);
-                    String descr = "Prefech";
-                    String txt = "PrefechDescription";
+                    String containerName = "Prefech";
+                    String containerDescription = "PrefechDescription";
                     // Local list, separate from the Items field. The SysMain service is reached
                     // only through the prefetch container.
                     List<OptimizerItem> items = new List<OptimizerItem>();
                     items.Add(superfetchService);
                     // The service alone does not make the container available; the registry item
                     // is added to it below.
-                    this.prefech = new OptimizerItemContainer(descr, txt, items);
+                    this.prefetch = new OptimizerItemContainer(containerName, containerDescription, items);
                 }
             }
             catch (Exception ex)
@@ -209,79 +209,79 @@ namespace Controller
 			#endregion services
 			#region registry items
 			
-			String descriptionAccessTime = "NtfsAccessTime";
-            String txtAccessTime = "NtfsAccessTimeDescription"; 
+			String nameAccessTime = "NtfsAccessTime";
+            String descriptionAccessTime = "NtfsAccessTimeDescription"; 
 			RegKey regEditAccessTime = new RegKey(Registry.LocalMachine, "SYSTEM\\CurrentControlSet\\Control\\FileSystem", "NtfsDisableLastAccessUpdate", RegistryValueKind.DWord, "1", "0", true, false, true);
-            ntfsAccessTime = new RegistryItem(descriptionAccessTime, txtAccessTime, regEditAccessTime, this.backupEngine);
+            ntfsAccessTime = new RegistryItem(nameAccessTime, descriptionAccessTime, regEditAccessTime, this.backupEngine);
             if (this.ntfsAccessTime.Available)
             {
                 this.ntfsAccessTime.itemChanged += new ItemChanged(this.child_itemChanged);
-                this.optaItems.Add(this.ntfsAccessTime);
+                this.optimizeAllItems.Add(this.ntfsAccessTime);
 
                 this.Items.Add(this.ntfsAccessTime);
             }
 			
-			String descrPrefetch = "Prefech";
-            String txtPrefetch = "PrefechDescription"; 
+			String namePrefetch = "Prefech";
+            String descriptionPrefetch = "PrefechDescription"; 
 			RegKey regEditPrefetch = new RegKey(Registry.LocalMachine, "SYSTEM\\CurrentControlSet\\Control\\Session Manager\\Memory Management\\PrefetchParameters", "EnableSuperFetch", RegistryValueKind.DWord, "0", "0", true, false, false, false);
             RegKey regEditPrefetch2 = new RegKey(Registry.LocalMachine, "SYSTEM\\CurrentControlSet\\Control\\Session Manager\\Memory Management\\PrefetchParameters", "EnablePrefetcher", RegistryValueKind.DWord, "0", "0", true, false, false, false);
-            List<RegKey> l = new List<RegKey>();
-            l.Add(regEditPrefetch);
-            l.Add(regEditPrefetch2);
-            RegistryItem superfetchOnOff = new RegistryItem(descrPrefetch, txtPrefetch, l, this.backupEngine);
+            List<RegKey> prefetchKeys = new List<RegKey>();
+            prefetchKeys.Add(regEditPrefetch);
+            prefetchKeys.Add(regEditPrefetch2);
+            RegistryItem superfetchOnOff = new RegistryItem(namePrefetch, descriptionPrefetch, prefetchKeys, this.backupEngine);
             // SysMain can be absent or its lookup can fail. The container is then created empty so
             // the registry item still has a home.
-            if (this.prefech == null)
+            if (this.prefetch == null)
             {
-                this.prefech = new OptimizerItemContainer(descrPrefetch, txtPrefetch, null);
+                this.prefetch = new OptimizerItemContainer(namePrefetch, descriptionPrefetch, null);
             }
 
             // Must come after the null check above, which guarantees the container exists.
-            this.prefech.addItem(superfetchOnOff);
-            if (this.prefech.Available)
+            this.prefetch.addItem(superfetchOnOff);
+            if (this.prefetch.Available)
             {
                 // The container is subscribed, not the SysMain service item, so its change reports
                 // reach this class through the container.
-                this.prefech.itemChanged += new ItemChanged(this.child_itemChanged);
-                this.optaItems.Add(this.prefech);
+                this.prefetch.itemChanged += new ItemChanged(this.child_itemChanged);
+                this.optimizeAllItems.Add(this.prefetch);
 
-                this.Items.Add(this.prefech);
+                this.Items.Add(this.prefetch);
             }
 			
-			String descriptionBootDefrag = "Bootdefrag";
-            String txtBootDefrag = "BootDefragDescription";
+			String nameBootDefrag = "Bootdefrag";
+            String descriptionBootDefrag = "BootDefragDescription";
 			RegKey regEditBootDefrag = new RegKey(Registry.LocalMachine, "SOFTWARE\\Microsoft\\Dfrg\\BootOptimizeFunction", "Enable", RegistryValueKind.String, "N", "Y", true, true, false);
-            this.bootDefrag = new RegistryItem(descriptionBootDefrag, txtBootDefrag, regEditBootDefrag, this.backupEngine);
+            this.bootDefrag = new RegistryItem(nameBootDefrag, descriptionBootDefrag, regEditBootDefrag, this.backupEngine);
             if (this.bootDefrag.Available)
             {
                 this.bootDefrag.itemChanged += new ItemChanged(this.child_itemChanged);
-                this.optaItems.Add(this.bootDefrag);
+                this.optimizeAllItems.Add(this.bootDefrag);
 
                 this.Items.Add(this.bootDefrag);
             }
 			
-			String descriptionEventLog = "EventLogging";
-            String txtEventLog = "EventLoggingDescription";
+			String nameEventLog = "EventLogging";
+            String descriptionEventLog = "EventLoggingDescription";
 			// Both CIMOM values belong to one item and are switched and backed up together.
 			RegKey regEditEvents = new RegKey(Registry.LocalMachine, "SOFTWARE\\Microsoft\\WBEM\\CIMOM", "EnableEvents", RegistryValueKind.DWord, "0", "1", false, false, false);
             RegKey regEditLogging = new RegKey(Registry.LocalMachine, "SOFTWARE\\Microsoft\\WBEM\\CIMOM", "Logging", RegistryValueKind.String, "0", "1", false, false, false);
-            List<RegKey> l2 = new List<RegKey>();
-            l2.Add(regEditEvents);
-            l2.Add(regEditLogging);
-            this.eventLogging = new RegistryItem(descriptionEventLog, txtEventLog, l2, this.backupEngine);
+            List<RegKey> eventLoggingKeys = new List<RegKey>();
+            eventLoggingKeys.Add(regEditEvents);
+            eventLoggingKeys.Add(regEditLogging);
+            this.eventLogging = new RegistryItem(nameEventLog, descriptionEventLog, eventLoggingKeys, this.backupEngine);
             if (this.eventLogging.Available)
             {
                 this.eventLogging.itemChanged += new ItemChanged(this.child_itemChanged);
-                this.optaItems.Add(this.eventLogging);
+                this.optimizeAllItems.Add(this.eventLogging);
 
                 this.Items.Add(this.eventLogging);
             }
 			
-			String descriptionSysResto = "SystemRestore";
-            String txtSysResto = "SystemRestoreDescription";
+			String nameSysResto = "SystemRestore";
+            String descriptionSysResto = "SystemRestoreDescription";
 			RegKey regEditSysResto = new RegKey(Registry.LocalMachine, "SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\SystemRestore", "DisableSR", RegistryValueKind.DWord, "1", "0", true, false, true);
             RegKey regEditSysRestoSvc = new RegKey(Registry.LocalMachine, "SYSTEM\\CurrentControlSet\\Services\\SR", "Start", RegistryValueKind.DWord, "4", "0", true, false, false);
-            this.systemrestore = new RegistryItem(descriptionSysResto, txtSysResto, regEditSysResto,  this.backupEngine);
+            this.systemrestore = new RegistryItem(nameSysResto, descriptionSysResto, regEditSysResto,  this.backupEngine);
             if (this.systemrestore.Available)
             {
                 this.systemrestore.itemChanged += new ItemChanged(this.child_itemChanged);
@@ -290,14 +290,14 @@ namespace Controller
                 this.Items.Add(this.systemrestore);
             }
 			
-			String descriptionShortNames = "ShortNames";
-            String txtShortNames = "ShortNamesDescription";
+			String nameShortNames = "ShortNames";
+            String descriptionShortNames = "ShortNamesDescription";
 			RegKey regEditShortnames = new RegKey(Registry.LocalMachine, "SYSTEM\\CurrentControlSet\\Control\\FileSystem", "NtfsDisable8dot3NameCreation", RegistryValueKind.DWord, "1", "0", true, false, true);
-            this.shortNames = new RegistryItem(descriptionShortNames, txtShortNames, regEditShortnames, backupEngine);
+            this.shortNames = new RegistryItem(nameShortNames, descriptionShortNames, regEditShortnames, backupEngine);
             if (this.shortNames.Available)
             {
                 this.shortNames.itemChanged += new ItemChanged(this.child_itemChanged);
-                this.optaItems.Add(this.shortNames);
+                this.optimizeAllItems.Add(this.shortNames);
 
                 this.Items.Add(this.shortNames);
             }
@@ -310,7 +310,7 @@ namespace Controller
             {
                 this.trim.itemChanged += new ItemChanged(this.child_itemChanged);
                 this.Items.Add(this.trim);
-                this.optaItems.Add(this.trim);
+                this.optimizeAllItems.Add(this.trim);
             }
 			
 			#endregion fsutil items
@@ -363,19 +363,19 @@ namespace Controller
         /// </summary>
         public String getDriveReport()
         {
-            String h = "";
+            String report = "";
             if (this.disks != null && this.disks.Count > 0)
             {
                 foreach (LogicalDisk d in this.disks)
                 {
                     if (d.Drive != null && !String.IsNullOrEmpty(d.Drive.Name))
                     {
-                        h += d.Drive.Name + System.Environment.NewLine ;
+                        report += d.Drive.Name + System.Environment.NewLine ;
                     }
                 }
             }
 
-            return h;
+            return report;
         }
 
 
@@ -434,16 +434,16 @@ namespace Controller
         }
 
         /// <summary>
-        /// Only optaItems count, and unavailable ones are ignored. An empty list reads as
+        /// Only optimizeAllItems count, and unavailable ones are ignored. An empty list reads as
         /// optimized.
         /// </summary>
         public override bool isOptimized
         {
             get 
             {
-                if(this.optaItems != null && this.optaItems.Count > 0)
+                if(this.optimizeAllItems != null && this.optimizeAllItems.Count > 0)
                 {
-                    foreach (OptimizerItem item in this.optaItems)
+                    foreach (OptimizerItem item in this.optimizeAllItems)
                     {
                         if (item.Available && !item.isOptimized)
                         {
@@ -461,7 +461,7 @@ namespace Controller
         /// </summary>
         public override Controller.BackupItems.IBackupItem optimize(bool throwEvent)
         {
-			if(this.optaItems == null || this.optaItems.Count <= 0)
+			if(this.optimizeAllItems == null || this.optimizeAllItems.Count <= 0)
 			{
 				return null;
 			}      
@@ -471,7 +471,7 @@ namespace Controller
             bool success = true;
 
             // Optimierungen durchführen
-            foreach (OptimizerItem item in this.optaItems)
+            foreach (OptimizerItem item in this.optimizeAllItems)
             {
                 if (!item.isOptimized)
                 {

@@ -111,15 +111,15 @@ namespace Controller.BackupItems
         /// <returns></returns>
         public bool restore()
         {
-            RegistryKey key1 = null;
+            RegistryKey subKey = null;
             try
             {
-                RegistryKey k = getRegKey(key);
+                RegistryKey rootKey = getRegKey(key);
                 // Opened writable; the path is not created here, so a path deleted since the
                 // backup cannot be restored.
-                key1 = k.OpenSubKey(path,true);
+                subKey = rootKey.OpenSubKey(path,true);
 
-                if (key1 != null )
+                if (subKey != null )
                 {
                     switch (type)
                     {
@@ -127,11 +127,11 @@ namespace Controller.BackupItems
                             // Value comes back from XML as an object, so it is converted to int
                             // before it is written as a DWORD.
                             int dw = Convert.ToInt32(value);
-                            key1.SetValue(valueName, dw);
+                            subKey.SetValue(valueName, dw);
                             return true;
                         case "String":
                             string st = value.ToString();
-                            key1.SetValue(valueName, st);
+                            subKey.SetValue(valueName, st);
                             return true;
                         default:
                             return false;
@@ -146,9 +146,9 @@ namespace Controller.BackupItems
             }
             finally
             {
-                if (key1 != null)
+                if (subKey != null)
                 {
-                    key1.Close();
+                    subKey.Close();
                 }
             }
             return false;

@@ -30,8 +30,7 @@ namespace Controller.Interfaces
             get
             {
                 // When no translation exists, the key itself is shown.
-                string disp = Configuration.Config.LanguageManager.GetTranslation(displayName, displayName);
-                return disp;
+                return Configuration.Config.LanguageManager.GetTranslation(displayName, displayName);
             }
         }
 
