@@ -23,7 +23,7 @@ namespace Configuration
         private const string advertisingURL_de = "http://www.vendor-de.example/softads/ssdfresh.php";
         private const string advertisingURL_en = "http://www.vendor-en.example/softads/ssdfresh.php";
 
-        private const float version = (float)1.2;
+        private const float version = 1.2f;
         
         public static bool IsVersionGraterXP = false;
 
@@ -55,10 +55,10 @@ namespace Configuration
 
             if (SettingsKeeper != null)
             {
-                AbSettingsKeeper.SettingEntry sentry = SettingsKeeper.GetEntry("UpdateDate");
+                AbSettingsKeeper.SettingEntry entry = SettingsKeeper.GetEntry("UpdateDate");
                 // When no date is stored, update keeps its default DateTime value.
-                if (sentry != null && sentry.DateValue != null)
-                    update = sentry.DateValue.Value;
+                if (entry != null && entry.DateValue != null)
+                    update = entry.DateValue.Value;
                 updateCheck = SettingsKeeper.GetValue("UpdateCheck", true);
                 sendDrivesAtError = SettingsKeeper.GetValue("SendDrivesAtError", false);
                 string tipString = SettingsKeeper.GetValue("tipType");
@@ -233,9 +233,7 @@ namespace Configuration
         {
             get
             {
-                decimal tmp = Convert.ToDecimal(version);
-                decimal tmp2 = tmp + 2011;
-                return tmp2;
+                return Convert.ToDecimal(version) + 2011;
             }
         }
         public static float fVersion
@@ -339,14 +337,14 @@ namespace Configuration
                 return defaultValue.Replace(@"\r\n", Environment.NewLine);
             }
 
-            string tmp = this.languageInfo.GetEntry(key);
+            string translation = this.languageInfo.GetEntry(key);
 
             // An empty translation counts as missing and falls back to the default text.
-            if (String.IsNullOrEmpty(tmp))
+            if (String.IsNullOrEmpty(translation))
             {
                 return defaultValue.Replace(@"\r\n", Environment.NewLine);
             }
-            return tmp.Replace(@"\r\n", Environment.NewLine);
+            return translation.Replace(@"\r\n", Environment.NewLine);
         }
 
         public LanguageInfo LanguageInfo
