@@ -291,28 +291,26 @@ namespace DradeRia
                 urls[count++] = info.hash;
             }
 
-            FontsDownloadForm downl = new FontsDownloadForm(language, urls, name);
-            downl.ShowDialog();
+            FontsDownloadForm downloadForm = new FontsDownloadForm(language, urls, name);
+            downloadForm.ShowDialog();
         }
         private static bool CheckForFontError(Exception e, ref string fontName)
 		{
             try
             {
-                string m = e.Message;
-                Regex rgx1 = new Regex(@"System.ArgumentException - Die Schriftart [\w\s]+ unters");
-                Regex rgx2 = new Regex(@"System.ArgumentException - Font [\\]?[']?[\w\s]+[\\]?[']? does not support style");
+                string errorMessage = e.Message;
+                Regex germanFontError = new Regex(@"System.ArgumentException - Die Schriftart [\w\s]+ unters");
+                Regex englishFontError = new Regex(@"System.ArgumentException - Font [\\]?[']?[\w\s]+[\\]?[']? does not support style");
 
-                bool b1 = rgx1.IsMatch(m);
-                if (b1)
+                if (germanFontError.IsMatch(errorMessage))
                 {
-                    fontName = Regex.Replace(m, @"System.ArgumentException - Die Schriftart\s*", "");
+                    fontName = Regex.Replace(errorMessage, @"System.ArgumentException - Die Schriftart\s*", "");
                     fontName = Regex.Replace(fontName, @"\s*unters[\w\s]*.*", "");
                     return true;
                 }
-                bool b2 = rgx2.IsMatch(m);
-                if (b2)
+                if (englishFontError.IsMatch(errorMessage))
                 {
-                    fontName = Regex.Replace(m, @"System.ArgumentException - Font [\\]?[']?[\s]*", "");
+                    fontName = Regex.Replace(errorMessage, @"System.ArgumentException - Font [\\]?[']?[\s]*", "");
                     fontName = Regex.Replace(fontName, @"[\\]?[']? does not support style [\\]?[']?[\w\s]*[\\]?[']?[\w\s].*", "");
                     return true;
                 }
@@ -409,8 +407,7 @@ namespace DradeRia
 			{
 				string message = GetMessage();
 				
-				PostSubmitter post;
-				post = new PostSubmitter();
+				PostSubmitter post = new PostSubmitter();
 				post.Url = @"http://updates.example/updatedata/draderia/report.php";
 
 				//non-Zero-Values
@@ -423,7 +420,7 @@ namespace DradeRia
 				post.Type = PostSubmitter.PostTypeEnum.Post;
 
 				string responseFromServer = post.Post();
-				if(!((responseFromServer.ToLower().Trim()).Equals("true")))
+				if(!responseFromServer.ToLower().Trim().Equals("true"))
 				{
 					return false;
 				}
