@@ -100,12 +100,12 @@ namespace SSDFresh.Pages
             unoptimizedText = Configuration.Config.LanguageManager.GetTranslation("tooltipUnoptimized", "This setting is still not optimized and a change is recommended!");
             manualText = Configuration.Config.LanguageManager.GetTranslation("tooltipManual", "This setting is still not optimized. Please select manually, if you need this functionality.");
 
-            Run hyper1text = new Run(Configuration.Config.LanguageManager.GetTranslation("Optimize", "Optimize"));
+            Run optimizeRun = new Run(Configuration.Config.LanguageManager.GetTranslation("Optimize", "Optimize"));
             hyperlink_Optimize.Inlines.Clear();
-            hyperlink_Optimize.Inlines.Add(hyper1text);
-            Run hyper2text = new Run(Configuration.Config.LanguageManager.GetTranslation("Restore", "Restore from backup"));
+            hyperlink_Optimize.Inlines.Add(optimizeRun);
+            Run restoreRun = new Run(Configuration.Config.LanguageManager.GetTranslation("Restore", "Restore from backup"));
             hyperlink_Restore.Inlines.Clear();
-            hyperlink_Restore.Inlines.Add(hyper2text);
+            hyperlink_Restore.Inlines.Add(restoreRun);
             // Status, header and description come from the item, so a language change also
             // refreshes them.
             labelStatus.Content = item.getStatusString;
@@ -178,11 +178,11 @@ namespace SSDFresh.Pages
         }
         #endregion
         #region Hyperlink clicks
-        private void Hyperlink_Click(object sender, RoutedEventArgs e)
+        private void hyperlink_Optimize_Click(object sender, RoutedEventArgs e)
         {
             item.optimize(true);
         }
-        private void Hyperlink_Click_1(object sender, RoutedEventArgs e)
+        private void hyperlink_Restore_Click(object sender, RoutedEventArgs e)
         {
             item.restore(true);
         }

@@ -21,16 +21,16 @@ namespace SSDFresh.Pages
             // With no items, neither panel is filled and the viewer keeps its XAML margin.
             if (this.control != null && this.control.Items != null && this.control.Items.Count > 0)
             {
-                MainItemControl maitem = new MainItemControl(control);
-                this.stackPanel.Children.Add(maitem);
+                MainItemControl mainItemControl = new MainItemControl(control);
+                this.stackPanel.Children.Add(mainItemControl);
                 // The list's top margin is derived from the header height, e.g. a 60-high header
                 // gives a 64-high panel and a top margin of 68.
-                this.stackPanel.Height = maitem.Height + 4;
+                this.stackPanel.Height = mainItemControl.Height + 4;
                 this.viewerBox.Margin = new Thickness(16, this.stackPanel.Height + 4, 4, 0);
 
                 // The margin is set after the height is read, so it does not affect the values
                 // above.
-                maitem.SetValue(FrameworkElement.MarginProperty, new Thickness(16, 4, 4, 0));
+                mainItemControl.SetValue(FrameworkElement.MarginProperty, new Thickness(16, 4, 4, 0));
                 
                 foreach (Controller.Interfaces.OptimizerItem item in this.control.Items)
                 {
@@ -61,9 +61,8 @@ namespace SSDFresh.Pages
             {
                 // The foreach casts every child to ItemControl, so adding any other element type
                 // to stackPanel1 throws InvalidCastException here.
-                foreach (ItemControl item in this.stackPanel1.Children)
+                foreach (ItemControl itemControl in this.stackPanel1.Children)
                 {
-                    ItemControl itemControl = item;
                     if (itemControl != null)
                     {
                         itemControl.setLanguage();

@@ -56,9 +56,9 @@ namespace SSDFresh.Pages
             mainWindow = main;
             // An item container style that collapses every tab header, so the tabs act as hidden
             // pages switched only through SelectedIndex.
-            Style no = new Style();
-            no.Setters.Add(new Setter(UIElement.VisibilityProperty, Visibility.Collapsed));
-            tabControl.ItemContainerStyle = no;
+            Style hiddenHeaderStyle = new Style();
+            hiddenHeaderStyle.Setters.Add(new Setter(UIElement.VisibilityProperty, Visibility.Collapsed));
+            tabControl.ItemContainerStyle = hiddenHeaderStyle;
             // Runs before the drive forms exist, so only this page's own texts are set here; each
             // form sets its own language when created.
             setLanguage();
@@ -125,25 +125,25 @@ namespace SSDFresh.Pages
             this.menu1.Children.Clear();
             if (control != null && control.LogicalDisks != null && control.LogicalDisks.Count>0)
             {
-                foreach (LogicalDisk c in control.LogicalDisks)
+                foreach (LogicalDisk disk in control.LogicalDisks)
                 {
                     GuiUtils.SideMenu.Item2 item = new GuiUtils.SideMenu.Item2();
-                    item.Text = c.Name;
+                    item.Text = disk.Name;
                     item.Height = 70;
                     item.Margin = new Thickness(10, 0, 0, 0);
-                    BitmapImage bit = new BitmapImage();
-                    bit.BeginInit();
+                    BitmapImage icon = new BitmapImage();
+                    icon.BeginInit();
                     // A disk with no Drive object gets the HDD icon, the same as a non-SSD drive.
-                    if (c.Drive != null && c.Drive.isSSD)
+                    if (disk.Drive != null && disk.Drive.isSSD)
                     {
-                        bit.UriSource = new Uri("/Images/SSD.png", UriKind.Relative);
+                        icon.UriSource = new Uri("/Images/SSD.png", UriKind.Relative);
                     }
                     else
                     {
-                        bit.UriSource = new Uri("/Images/HDD.png", UriKind.Relative);
+                        icon.UriSource = new Uri("/Images/HDD.png", UriKind.Relative);
                     }
-                    bit.EndInit();
-                    item.Image = bit;
+                    icon.EndInit();
+                    item.Image = icon;
                     // Brushes come from the menu's resources; a missing key gives null through
                     // "as" instead of an exception.
                     item.MouseOverBackground = this.menu1.FindResource("MenuMouseOverBackground") as System.Windows.Media.Brush;
@@ -168,20 +168,20 @@ namespace SSDFresh.Pages
             GuiUtils.SideMenu.Item2 item = sender as GuiUtils.SideMenu.Item2;
             if (control != null && item != null)
             {
-                LogicalDisk obj = control.LogicalDisks.Find(p => p.Name == item.Text);
-                if (obj != null)
+                LogicalDisk disk = control.LogicalDisks.Find(p => p.Name == item.Text);
+                if (disk != null)
                 {
                     if (aVisible)
                     {
-                        this.selectedDisk = obj;
-                        this.driveInformationB.setData(obj);
+                        this.selectedDisk = disk;
+                        this.driveInformationB.setData(disk);
                         this.formSwitcher1.ShowForm(this.driveInformationB, GuiUtils.FormSwitcher.MoveingTypes.Front);
                         this.aVisible=false;
                     }
                     else
                     {
-                        this.selectedDisk = obj;
-                        this.driveInformationA.setData(obj);
+                        this.selectedDisk = disk;
+                        this.driveInformationA.setData(disk);
                         this.formSwitcher1.ShowForm(this.driveInformationA,GuiUtils.FormSwitcher.MoveingTypes.Front);
                         this.aVisible=true;
                     }

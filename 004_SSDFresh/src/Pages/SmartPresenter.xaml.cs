@@ -17,11 +17,11 @@ namespace SSDFresh.Pages
         /// <summary>
         /// Backing delegate for formChanged; it stays null until a handler is added.
         /// </summary>
-        FormChanged f = null;
+        FormChanged formChangedHandler = null;
         public event FormChanged formChanged
         {
-            add { f += value; }
-            remove { f -= value; }
+            add { formChangedHandler += value; }
+            remove { formChangedHandler -= value; }
         }
         public SmartPresenter()
     {
@@ -44,9 +44,9 @@ namespace SSDFresh.Pages
         /// </summary>
         private void link1_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (f != null)
+            if (formChangedHandler != null)
             {
-                f();
+                formChangedHandler();
             }
         }
         public void setLanguage()
