@@ -223,10 +223,10 @@ namespace Controller
                 return false;
             }
 
-            RegistryBackupItem register = backupItem as RegistryBackupItem;
+            RegistryBackupItem registryBackup = backupItem as RegistryBackupItem;
             bool succesfull = true;
             // A backup with no entries is treated as the wrong kind of object.
-            if (register == null || register.Items == null || register.Items.Count <= 0)
+            if (registryBackup == null || registryBackup.Items == null || registryBackup.Items.Count <= 0)
             {
                 if (throwEvent)
                 {
@@ -234,7 +234,7 @@ namespace Controller
                 }
                 return false;
             }
-            foreach (RegKeyBackupItem backup in register.Items)
+            foreach (RegKeyBackupItem backup in registryBackup.Items)
             {
                 // Stops at the first entry that cannot be restored; the backup stays in the file
                 // and in memory so restore can be tried again.
@@ -257,7 +257,7 @@ namespace Controller
             if (backupEngine != null)
             {
                 // The file entry is removed only after every entry was written back.
-                backupEngine.deleteBackup(register.Name);
+                backupEngine.deleteBackup(registryBackup.Name);
             }
 
             backupItem = null;
