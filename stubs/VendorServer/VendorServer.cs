@@ -46,6 +46,7 @@ public class VendorServer
 
     public void Start()
     {
+        Directory.CreateDirectory(folder);
         listener.Start();
         new Thread(Serve) { IsBackground = true }.Start();
         front.Start();
